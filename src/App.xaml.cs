@@ -11,7 +11,6 @@ using System.IO.IsolatedStorage;
 using Microsoft.Xna.Framework.Audio;
 using System.Windows.Threading;
 using AudioPhone7.Classes;
-using System.Windows.Resources;
 using Microsoft.Xna.Framework;
 
 namespace AudioPhone7

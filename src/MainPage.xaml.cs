@@ -6,7 +6,6 @@ using System.IO.IsolatedStorage;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
-using Microsoft.Devices;
 using Microsoft.Phone.Shell;
 using Microsoft.Phone.Controls;
 using Microsoft.Xna.Framework.Audio;

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Audio;
 using System.IO.IsolatedStorage;
 using System.IO;
 using Microsoft.Xna.Framework;
-using System.Windows.Resources;
 using System.Xml;
 
 namespace AudioPhone7.Classes
