@@ -176,7 +176,7 @@ namespace System.Windows.Controls
         }
 
         // The items shown: ItemsSource when it is set, else Items.
-        internal IList<object> Shown => (itemsSource ?? Items).Cast<object>().ToList();
+        internal IEnumerable<object> Shown => (itemsSource ?? Items).Cast<object>();
 
         internal virtual void OnItemsChanged() { }
     }
@@ -185,7 +185,7 @@ namespace System.Windows.Controls
     {
         public int SelectedIndex { get; set; } = -1;
 
-        public object SelectedItem => SelectedIndex >= 0 && SelectedIndex < Shown.Count ? Shown[SelectedIndex] : null;
+        public object SelectedItem => Shown.ElementAtOrDefault(SelectedIndex);
 
         internal override void OnItemsChanged() => SelectedIndex = -1;
     }
