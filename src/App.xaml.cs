@@ -162,6 +162,13 @@ namespace AudioPhone7
         // This code will not execute when the application is first launched
         private void Application_Activated(object sender, ActivatedEventArgs e)
         {
+             // Deactivated closes and drops the store. A return without a tombstone keeps the
+             // statics, so the store is made again here from the list that Deactivated saved.
+             if (AppStore == null)
+             {
+                 AppStore = new ApplicationStore();
+                 AppStore.Load();
+             }
              // Loads the view model only if it has not been loaded yet.
              if (!ViewModel.IsDataLoaded)
             {
@@ -177,7 +184,7 @@ namespace AudioPhone7
             // Ensure that required application state is persisted here.
             AppStore.Save();
             // Save must come first, because Close stops the dispatch timer and the null below
-            // drops the list it would write. No code shown here recreates AppStore afterwards.
+            // drops the list it would write. Application_Activated makes it again.
             AppStore.Close();
             AppStore = null; 
         }

@@ -75,6 +75,8 @@ namespace AudioPhone7.Classes
         {
             dt.Stop();
             dt = null;
+            // The store made again on activation hooks the microphone itself.
+            microphone.BufferReady -= new EventHandler<EventArgs>(microphone_BufferReady);
         }
 
         // Test if there's a backup file that we could maybe look through
@@ -134,18 +136,19 @@ namespace AudioPhone7.Classes
 
             try
             {
-                // A second backup on the same day replaces the first.
+                // A second backup on the same day replaces the first, once it is written whole.
                 string fileName = "SoundList" + DateTime.Now.ToString("ddMMyyyy") + ".sav";
-                if (isoFile.FileExists(fileName))
-                {
-                    isoFile.DeleteFile(fileName);
-                }
-                using (IsolatedStorageFileStream isostream = new IsolatedStorageFileStream(fileName, FileMode.Create, isoFile))
+                using (IsolatedStorageFileStream isostream = new IsolatedStorageFileStream(fileName + ".new", FileMode.Create, isoFile))
                 {
                     System.Xml.Serialization.XmlSerializer Serializer = new System.Xml.Serialization.XmlSerializer(typeof(SoundList));
                     Serializer.Serialize(isostream, SList);
                     isostream.Close();
                 }
+                if (isoFile.FileExists(fileName))
+                {
+                    isoFile.DeleteFile(fileName);
+                }
+                isoFile.MoveFile(fileName + ".new", fileName);
             }
             catch (Exception exc)
             {
@@ -161,13 +164,10 @@ namespace AudioPhone7.Classes
             try
             {
                 string fileName = "SoundList.sav";
-                if (isoFile.FileExists(fileName))
+                // The list goes to a new file first, so a failed write leaves the saved list as
+                // it was.
+                using (IsolatedStorageFileStream isostream = new IsolatedStorageFileStream(fileName + ".new", FileMode.Create, isoFile))
                 {
-                    isoFile.DeleteFile(fileName);
-                }
-
-                    IsolatedStorageFileStream isostream = new IsolatedStorageFileStream(fileName, FileMode.Create, isoFile);
-                
                     System.Xml.Serialization.XmlSerializer Serializer = new System.Xml.Serialization.XmlSerializer(typeof(SoundList));
 
                     // This is called both on the UI thread and from the background thread started
@@ -175,7 +175,12 @@ namespace AudioPhone7.Classes
                     Serializer.Serialize(isostream, SList);
 
                     isostream.Close();
-                
+                }
+                if (isoFile.FileExists(fileName))
+                {
+                    isoFile.DeleteFile(fileName);
+                }
+                isoFile.MoveFile(fileName + ".new", fileName);
             }
             catch (Exception exc)
             {
