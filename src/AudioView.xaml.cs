@@ -162,15 +162,16 @@ namespace AudioPhone7
         // when we return to this page, we can start playing it back again
         protected override void OnNavigatedFrom(System.Windows.Navigation.NavigationEventArgs e)
         {
-            // When no current item was loaded, soundInstance and dt are null. The resulting
-            // exception lands in the catch, and base.OnNavigatedFrom still runs in finally.
+            // When no current item was loaded, dt is null. The resulting exception lands in the
+            // catch, and base.OnNavigatedFrom still runs in finally.
             try
             {
                 // Save runs first so the current item is persisted even if the cleanup below
                 // throws.
                 Save();
 
-                if (soundInstance.State == SoundState.Playing)
+                // soundInstance is null when the item's sound could not be loaded.
+                if (soundInstance != null && soundInstance.State == SoundState.Playing)
                 {
                     soundInstance.Stop();
                 }
@@ -229,8 +230,8 @@ namespace AudioPhone7
                 string sFilename = "";
                 sFilename = itm.FileName;
                 // Only items with a FileName have their own recording file. Items carrying
-                // ArrRecording have none.
-                if (itm.FileName != null) isoFile.DeleteFile(sFilename);
+                // ArrRecording have a null or empty one.
+                if (!String.IsNullOrEmpty(sFilename)) isoFile.DeleteFile(sFilename);
                 App.AppStore.Current = null;
                 // Clearing Current and removing CurrentSound.sav keeps page_Loaded from restoring
                 // the deleted item.

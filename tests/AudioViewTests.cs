@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -56,6 +57,18 @@ namespace Tests
             Assert.Contains("pivMain Pivot enabled SelectedIndex=1", output);
             Assert.Empty(Directory.GetFiles(phone.Home, "*.snd", SearchOption.AllDirectories));
             Assert.DoesNotContain("Walk", Phone.Shown(phone.Run("wait 500\nshow\n"), "lstAudio"));
+        }
+
+        [Fact]
+        public void DeleteRemovesARecordingHeldInTheList()
+        {
+            // An item whose recording is held in the list has an empty FileName.
+            var phone = WithRecording();
+            var list = phone.Stored("SoundList.sav");
+            File.WriteAllText(list, Regex.Replace(File.ReadAllText(list), "<FileName>.*</FileName>", "<FileName></FileName>"));
+            var output = phone.Run(Open + "tap butDelete\nok\nwait 300\nshow\n");
+
+            Assert.DoesNotContain("Walk", Phone.Shown(output, "lstAudio"));
         }
 
         [Fact]
