@@ -130,11 +130,10 @@ namespace AudioPhone7
         {
             try
             {
-                // soundInstance may be null here, which throws into the empty catch and skips
-                // stopping the timer; the base call still runs.
+                // soundInstance is null until something has played.
                 if(App.AppStore.microphone.State != MicrophoneState.Stopped)
                     App.AppStore.microphone.Stop();
-                else if (soundInstance.State == SoundState.Playing)
+                else if (soundInstance != null && soundInstance.State == SoundState.Playing)
                      soundInstance.Stop();
               
                 // Dropping the instance and the timer stops dt_Tick from touching playback state
@@ -204,11 +203,10 @@ namespace AudioPhone7
 
             if (IsRecording)
             {
-                // TimeSpan.Minutes and Seconds are components, not totals, so a recording over an
-                // hour shows only the minutes past the hour; 3725 seconds reads "2 mins, 5 secs".
+                // Whole minutes are counted in total, so 3725 seconds reads "62 mins, 5 secs".
                 TimeSpan ts = DateTime.Now.Subtract(StartTime);
-                if (ts.Minutes > 0)
-                    lblDuration.Text = ts.Minutes + " mins, " + ts.Seconds + " secs";
+                if (ts.TotalMinutes >= 1)
+                    lblDuration.Text = (int)ts.TotalMinutes + " mins, " + ts.Seconds + " secs";
                 else
                     lblDuration.Text = ts.Seconds + " secs";
             }
@@ -251,11 +249,11 @@ namespace AudioPhone7
             HideKeyBoard();
             IsRecording = false;
             // While the microphone runs, Stop ends recording only; playback is stopped only when
-            // the microphone is already stopped. soundInstance is null until something has played,
-            // so that branch needs a prior play.
+            // the microphone is already stopped. soundInstance is null until the play thread has
+            // made it.
             if (App.AppStore.microphone.State != MicrophoneState.Stopped)
                 App.AppStore.microphone.Stop();
-            else if (soundInstance.State == SoundState.Playing)
+            else if (soundInstance != null && soundInstance.State == SoundState.Playing)
                 soundInstance.Stop();
 
             butRecord.IsEnabled = true;
@@ -297,7 +295,7 @@ namespace AudioPhone7
             if (App.AppStore.stream.Length == 0)
             { MessageBox.Show("Please record some voice!"); }
             else
-            if (IsLoading == false)
+            if (IsLoaded == false)
             {
                 MessageBox.Show("Please wait, still loading all our voice");
             }
@@ -322,24 +320,27 @@ namespace AudioPhone7
                 try
                 {
                     IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication();
-                    IsolatedStorageFileStream SaveFile = new IsolatedStorageFileStream(sFN, FileMode.Create, isoStore);
+                    using (IsolatedStorageFileStream SaveFile = new IsolatedStorageFileStream(sFN, FileMode.Create, isoStore))
+                    {
+                        byte[] sndArray = App.AppStore.stream.ToArray();
+                        BinaryWriter bw = new BinaryWriter(SaveFile);
+                        bw.Write(sndArray);
 
-                    byte[] sndArray = App.AppStore.stream.ToArray();
-                    BinaryWriter bw = new BinaryWriter(SaveFile);
-                    bw.Write(sndArray);
-
-                    SaveFile.Close();
-
+                        SaveFile.Close();
+                    }
                 }
                 catch (System.Exception ex)
                 {
                     string s = ex.ToString();
+                    // No list entry is made for a recording that could not be stored.
+                    MessageBox.Show("Could not save the recording!");
+                    ib.IsEnabled = true;
+                    return;
                 }
 
 
-                // Only the minutes and seconds components are kept; whole hours of a longer
-                // recording are dropped from the stored duration.
-                si.Minutes = sound.Duration.Minutes;
+                // Whole minutes are kept in total, so an hour and more is not dropped.
+                si.Minutes = (int)sound.Duration.TotalMinutes;
                 si.Duration = sound.Duration.Seconds;
 
 
