@@ -75,8 +75,7 @@ namespace AudioPhone7
 
                 // Check where the recording is. If its in store, its
                 // filename will not be an empty string
-                string sFilename = "";
-                sFilename = App.AppStore.Current.FileName;
+                string sFilename = App.AppStore.Current.FileName;
                 // A null FileName is treated like an empty one, so the audio comes from
                 // ArrRecording.
                 if (sFilename == null) sFilename = "";
@@ -90,14 +89,11 @@ namespace AudioPhone7
                             new IsolatedStorageFileStream(App.AppStore.Current.FileName,
                                 FileMode.Open,
                                 isoFile);
-                        byte[] data = null;
-
                         BinaryReader reader = new BinaryReader(_FileStreamRead);
 
-                        long text_length = _FileStreamRead.Length;
                         // The cast to int assumes the file is shorter than int.MaxValue bytes. The
                         // whole file is read in one call.
-                        data = reader.ReadBytes((int)text_length);
+                        byte[] data = reader.ReadBytes((int)_FileStreamRead.Length);
                         _FileStreamRead.Close();
                         // The bytes are raw PCM with no header. The default microphone's sample
                         // rate and mono are assumed, so they must match how the clip was recorded
@@ -227,8 +223,7 @@ namespace AudioPhone7
 
                 // Delete the recording from storage
                 IsolatedStorageFile isoFile = IsolatedStorageFile.GetUserStoreForApplication();
-                string sFilename = "";
-                sFilename = itm.FileName;
+                string sFilename = itm.FileName;
                 // Only items with a FileName have their own recording file. Items carrying
                 // ArrRecording have a null or empty one.
                 if (!String.IsNullOrEmpty(sFilename)) isoFile.DeleteFile(sFilename);
@@ -365,12 +360,11 @@ namespace AudioPhone7
                 {
                     using (IsolatedStorageFileStream isostream = new IsolatedStorageFileStream(fileName, FileMode.Open, isoFile))
                     {
-                        SoundList songs = new SoundList();
                         System.Xml.Serialization.XmlSerializer Serializer = new System.Xml.Serialization.XmlSerializer(typeof(SoundList));
-                        songs = (SoundList)Serializer.Deserialize(isostream);
+                        SoundList songs = (SoundList)Serializer.Deserialize(isostream);
                         // Only the first item is used. An empty list throws into the catch below,
                         // leaving Current unchanged.
-                        App.AppStore.Current = songs.SList[0] as SoundItem;
+                        App.AppStore.Current = songs.SList[0];
                         isostream.Close();
                     }
                 }
